@@ -21,6 +21,7 @@ internal sealed class IdGeneratorConvention : ConventionBase, IPostProcessingCon
         // Unwraps nullable ids so that Guid? and ObjectId? get the same handling; other id types
         // fall through with no generator.
         var idType = Nullable.GetUnderlyingType(idMap.MemberType) ?? idMap.MemberType;
+        IBsonSerializer Fit(IBsonSerializer serializer) => idType == idMap.MemberType ? serializer : NullableSerializer.Create(serializer);
         if (idType == typeof(string))
         {
             // String ids are generated and stored as ObjectId, so each value must be a valid
@@ -33,13 +34,13 @@ internal sealed class IdGeneratorConvention : ConventionBase, IPostProcessingCon
         {
             idMap
                 .SetIdGenerator(CombGuidGenerator.Instance)
-                .SetSerializer(new GuidSerializer(GuidRepresentation.Standard));
+                .SetSerializer(Fit(new GuidSerializer(GuidRepresentation.Standard)));
         }
         else if (idType == typeof(ObjectId))
         {
             idMap
                 .SetIdGenerator(ObjectIdGenerator.Instance)
-                .SetSerializer(ObjectIdSerializer.Instance);
+                .SetSerializer(Fit(ObjectIdSerializer.Instance));
         }
     }
 }
